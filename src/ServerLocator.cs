@@ -51,7 +51,6 @@ namespace SQLServerLocator
         public string[] GetCatalogs(string serverName, string username = null, string password = null)
         {
             List<string> dbList = new List<string>();
-            string connStr;
             var builder = new System.Data.SqlClient.SqlConnectionStringBuilder();
             // A null server name becomes an empty data source, and the connection then fails at
             // Open and is reported as an error entry.
@@ -67,11 +66,10 @@ namespace SQLServerLocator
             {
                 builder.IntegratedSecurity = true;
             }
-            connStr = builder.ConnectionString;
 
             try
             {
-                using (var conn = new System.Data.SqlClient.SqlConnection(connStr))
+                using (var conn = new System.Data.SqlClient.SqlConnection(builder.ConnectionString))
                 {
                     conn.Open();
                     var dt = conn.GetSchema("Databases");
