@@ -90,7 +90,7 @@ namespace SQLServerLocator
         [ComVisible(true)]
         public string GetVersion()
         {
-            return "1.0.0";
+            return VersionInfo.ProgramVersion;
         }
     }
 }
